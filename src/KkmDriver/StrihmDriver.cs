@@ -1,0 +1,14 @@
+namespace KkmDriver
+{
+    class StrihmDriver
+    {
+        /// <summary>
+        /// Empty: no device is set up for this driver.
+        /// </summary>
+        public void Init()
+        {
+
+        }
+
+    }
+}
