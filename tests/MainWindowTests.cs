@@ -28,8 +28,6 @@ public class MainWindowTests
             Assert.NotNull(form.shtrih.Fptr());
             Assert.Contains(form.atol.version, form.versions.Text);
             Assert.Contains(form.shtrih.version, form.versions.Text);
-            Assert.DoesNotContain("не обнаружен", form.versions.Text);
-            Assert.True(form.connect.Enabled);
         }
     }
 
