@@ -105,7 +105,7 @@ namespace Atol.Drivers10.Fptr
             JObject task = JObject.Parse(getParamString(Constants.LIBFPTR_PARAM_JSON_DATA));
             string type = (string)task["type"];
             JObject answer = new JObject();
-            decimal delta = 0;
+            decimal? delta = null;
             switch (type)
             {
                 case "openShift":
@@ -143,13 +143,13 @@ namespace Atol.Drivers10.Fptr
                 default:
                     return SetError("Неизвестный тип задания: " + type);
             }
-            if (type.StartsWith("cash") || answer["total"] != null)
+            if (delta != null)
             {
                 if (!shiftOpen)
                     return SetError("Смена не открыта");
                 if (cash + delta < 0)
                     return SetError("Недостаточно наличных в денежном ящике");
-                cash += delta;
+                cash += delta.Value;
                 documentNumber += answer["total"] != null ? 1 : 0;
                 Print(type + " №" + documentNumber + ", " + task.ToString(Formatting.None));
             }
