@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Atol.Drivers10.Fptr;
 
-using System.Windows.Forms;
-
 namespace KkmDriver
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using DrvFRLib;
-using System.Windows.Forms;
 
 namespace KkmDriver
 {

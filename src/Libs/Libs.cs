@@ -1,19 +1,5 @@
 using System;
-using System.CodeDom;
-using System.Net.Security;
-using static System.Net.Mime.MediaTypeNames;
-
-
-
-using System.IO.Ports;
 using System.Collections.Generic;
-using System.Runtime.Remoting;
-using Microsoft.Win32;
-using Newtonsoft.Json;
-using System.DirectoryServices.Protocols;
-using System.Windows.Forms;
-
-using Libs;
 
 namespace Libs
 {
