@@ -74,7 +74,7 @@ namespace KkmDriver
         /// Key and value are the same rate, so the key can be passed straight to the driver while
         /// the value is shown to the user.
         /// </summary>
-        public Dictionary<int, String> ComBR = new Dictionary<int, String>()
+        public Dictionary<int, String> BaudRates = new Dictionary<int, String>()
         {
             { 1200, "1200" },
   { 2400, "2400" },
@@ -88,7 +88,7 @@ namespace KkmDriver
   { 460800, "460800" },
   { 921600, "921600" }
 };
-        public Dictionary<int, String> BitInBites = new Dictionary<int, String>()
+        public Dictionary<int, String> DataBits = new Dictionary<int, String>()
         {
             { 7, "7 бит" },
   { 8, "8 бит" }
@@ -108,7 +108,7 @@ namespace KkmDriver
         /// <summary>
         /// Parity option index to display name, from 0 meaning none through 4.
         /// </summary>
-        public Dictionary<int, String> ComCr = new Dictionary<int, String>()
+        public Dictionary<int, String> Parity = new Dictionary<int, String>()
         {
             { 0, "нет" },
   { 1, "четность" },

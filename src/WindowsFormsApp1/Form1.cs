@@ -47,10 +47,10 @@ namespace WindowsFormsApp1
             model = AddList("Модель", atol.Devices);
             portType = AddList("Порт", atol.TypesConnected);
             comPort = AddList("COM-порт", SerialPort.GetPortNames());
-            baudRate = AddList("Скорость", atol.ComBR);
-            bits = AddList("Биты", atol.BitInBites);
+            baudRate = AddList("Скорость", atol.BaudRates);
+            bits = AddList("Биты", atol.DataBits);
             stopBits = AddList("Стоп-биты", atol.StopBitCount);
-            parity = AddList("Четность", atol.ComCr);
+            parity = AddList("Четность", atol.Parity);
             AddField("IP-адрес", ipAddress);
             AddField("Сервер", server);
             server.Width = 250;
