@@ -47,7 +47,7 @@ namespace Request
         /// error, for example 0.1 × 3 is not exactly 0.3.
         /// </summary>
         public float count { get; set; }
-        public int type { get; set; } = 1;
+        public int type { get; set; } = Constants.ITEM_TYPE_PART;
         public float price { get; set; }
         public string unit_abbr { get; set; }
         public float discount_sum { get; set; }
