@@ -174,7 +174,12 @@ namespace WindowsFormsApp1
             {
                 LibKkm.NonFiscalDocument document = new LibKkm.NonFiscalDocument { items = new List<LibKkm.itemDoc>() };
                 foreach (Libs.noFiscalItem item in result.noFiscalItems ?? new List<Libs.noFiscalItem>())
-                    document.items.Add(new LibKkm.itemDoc { text = item.text, alignment = string.IsNullOrEmpty(item.alignment) ? "center" : item.alignment });
+                {
+                    LibKkm.itemDoc line = new LibKkm.itemDoc { text = item.text };
+                    if (!string.IsNullOrEmpty(item.alignment))
+                        line.alignment = item.alignment;
+                    document.items.Add(line);
+                }
                 if (RunTask(document) != null)
                     Log("Тестовая печать выполнена");
                 return;
